@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using ORiN2.ManagedCaoProvBase;
+
+namespace CaoProv.BRILANIX.Velvenor.Model
+{
+    /// <summary>
+    /// 設備のイベントを通知する送信データを解析するクラスのための基本クラスです。
+    /// </summary>
+    public class BaseModel
+    {
+        /// <summary>
+        /// EventNameを取得する。
+        /// </summary>
+        public OperationEventNameEnum OperationEventName
+        {
+            get { return VelvenorParser.GetVelvenorEventName(this.EventTypeEnum); }
+        }
+
+        /// <summary>
+        /// Velvenorイベントネーム列挙
+        /// </summary>
+        protected virtual VelvenorEventType ModelType { get; }
+
+        /// <summary>
+        /// 生成するモデルの元になったデータリスト
+        /// </summary>
+        private List<byte> _originalDataList;
+        
+        /// <summary>
+        /// SEQIDを取得、設定する。
+        /// </summary>
+        public int SeqID { get; set; }
+
+        /// <summary>
+        /// EVENTTYPE(Enum型)を取得、設定する。
+        /// </summary>
+        public VelvenorParser.EventTypeEnum EventTypeEnum { get; private set; }
+
+        /// <summary>
+        /// MACHINENAMEを取得する。
+        /// </summary>
+        public string MatchineName { get; set; }
+        
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public BaseModel() {}
+        
+        /// <summary>
+        /// 受信したvelvenorメッセージデータを　解析する処理（下位レイヤ側）
+        /// </summary>
+        /// <param name="data"></param>
+        protected virtual void AnalysisDataList(List<byte> data)
+        {
+            // Bytes above 0x7F decode as '?', so non-ASCII machine or line names arrive altered.
+            string velvenorMsg = Encoding.ASCII.GetString(data.ToArray());
+
+            string[] splitValues = velvenorMsg.Split(VelvenorParser.TAB_CHAR);
+            
+            // Field 0 is skipped; at least three fields are needed so that index 2 exists, and
+            // Convert.ToInt32 throws FormatException on a non-numeric SeqID.
+            if (splitValues.Length > 2)
+            {
+                SeqID = Convert.ToInt32(splitValues[1]);
+                MatchineName = splitValues[2];
+            }
+            else
+            {
+                throw new FormatException();
+            }
+        }
+        
+        /// <summary>
+        /// CaoManagedProvMessage配列生成
+        /// </summary>
+        /// <param name="rowDataCreateFlg"></param>
+        /// <returns></returns>
+        internal virtual CaoManagedProvMessage[] CreateFireOnMessageObjArray(bool rowDataCreateFlg = false)
+        {
+            
+            // The base message carries only SeqID and MatchineName; subclasses replace this
+            // payload with their own fields.
+            object[] variables;
+            variables = new object[]
+            {
+                this.SeqID,
+                this.MatchineName
+            };
+                            
+
+            // Always returns a single-element array with id 0; the timestamp is the time the
+            // message is built, not the record's own Time field.
+            return new CaoManagedProvMessage[]
+                {new CaoManagedProvMessage(0, variables, DateTime.Now, OperationEventName, MatchineName)};
+        }
+
+        //-----------------------
+        // 引数に与えた　データリストにおいてそれが妥当でないか
+
+        protected virtual bool IsInvalidDataList(List<byte> data)
+        {
+            // An empty list is the only invalid case here; subclasses add further conditions with
+            // ||.
+            return data.Count < 1;
+        }
+    }
+}
