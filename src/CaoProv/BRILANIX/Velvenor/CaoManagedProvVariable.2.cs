@@ -12,7 +12,7 @@ namespace CaoProv.BRILANIX.Velvenor
     /// </summary>
     [Serializable]
     [ComVisible(false)]
-    public class CaoManagedProvVariable : CaoManagedProvVariableBase
+    public partial class CaoManagedProvVariable : CaoManagedProvVariableBase
     {
         #region CaoManagedProvBase abstract メソッド
 

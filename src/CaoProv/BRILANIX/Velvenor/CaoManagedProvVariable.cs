@@ -1,21 +1,44 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using ORiN2.ManagedCaoProvBase;
+using ORiN2.CAO.Provider.Utility;
 using CaoProv.BRILANIX.Velvenor.Model;
 
 namespace CaoProv.BRILANIX.Velvenor
 {
     // コントローラ特有の設定の取得及び変更用のプロパティが追加されます。
 
-    [Serializable]
-    [ComVisible(false)]
-    public class CaoManagedProvVariable: CaoManagedProvVariableBase
+    public partial class CaoManagedProvVariable: CaoManagedProvVariableBase
     {
+        private enum SystemVariableID
+        {
+            PartnerValue,
+            Mode,
+            Timeout,
+            MessageWaitingState,
+            MessageWaitingCount,
+            MessageProcessingCount,
+            MessageFilter,
+            EnabledEvents,
+            ProductionLotSkip,
+            ProductionStatusSkip,
+            ProductionRecordSkip,
+            ProductionDebugSkip,
+            TraceInformation
+        }
+
+        /// <summary>
+        /// Parameter values shared by all variables; nothing in this provider registers one, so
+        /// it stays empty.
+        /// </summary>
+        private static readonly Dictionary<SystemVariableInfo, object> systemVariableMap = new Dictionary<SystemVariableInfo, object>();
+
         public override object GetValue(string option)
         {
             // The base call runs first, and the option and name parsing after it must succeed
             // before the map is consulted.
-            base.GetValue(option);
+            object value = base.GetValue(option);
 
             string lineName;
             Byte moduleNo;
@@ -36,7 +59,7 @@ namespace CaoProv.BRILANIX.Velvenor
                 {
                 // -- 製品パートナー プロパティ --
                 case (int)SystemVariableID.PartnerValue:
-                    this.Value = 0;
+                    value = 0;
                     break;
 
                 // -- パラメータ --
@@ -53,11 +76,11 @@ namespace CaoProv.BRILANIX.Velvenor
                 case (int)SystemVariableID.ProductionDebugSkip:
                 case (int)SystemVariableID.TraceInformation:
                 default:
-                    // A null stored value leaves Value unchanged, so the previous Value is
-                    // returned rather than null.
+                    // A null stored value leaves the result unchanged, so the value from the base
+                    // call is returned rather than null.
                     if (systemVariableMap[sysv] != null)
                     {
-                        this.Value = systemVariableMap[sysv];
+                        value = systemVariableMap[sysv];
                     }
                     break;
                 }
@@ -65,10 +88,10 @@ namespace CaoProv.BRILANIX.Velvenor
             else
             {
                 // An unknown variable name yields null rather than throwing.
-                this.Value = null;
+                value = null;
             }
 
-            return Value;
+            return value;
         }
 
         /// <summary>
@@ -119,6 +142,23 @@ namespace CaoProv.BRILANIX.Velvenor
                     break;
                 }
             }
+        }
+
+        private static void parseOption(string option, out string lineName, out Byte moduleNo, out Byte laneNo)
+        {
+            OptionStringParser parser = new OptionStringParser(option);
+            if (!parser.ContainsKey("LaneNo"))
+            {
+                throw new ArgumentException("LaneNo Option is not contained.");
+            }
+            lineName = parser["LineName"];
+            moduleNo = parser.ContainsKey("ModuleNo") ? Convert.ToByte(parser["ModuleNo"]) : (Byte)0;
+            laneNo = Convert.ToByte(parser["LaneNo"]);
+        }
+
+        private void parseName(string name, out SystemVariableInfo sysv)
+        {
+            sysv = new SystemVariableInfo(GetObjectType(), name);
         }
     }
 }

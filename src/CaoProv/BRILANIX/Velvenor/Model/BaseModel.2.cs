@@ -9,45 +9,20 @@ namespace CaoProv.BRILANIX.Velvenor.Model
     /// <summary>
     /// 設備のイベントを通知する送信データを解析するクラスのための基本クラスです。
     /// </summary>
-    public class BaseModel
+    public partial class BaseModel
     {
         /// <summary>
         /// EventNameを取得する。
         /// </summary>
-        public OperationEventNameEnum OperationEventName
+        public string OperationEventName
         {
             get { return VelvenorParser.GetVelvenorEventName(this.EventTypeEnum); }
         }
 
         /// <summary>
-        /// Velvenorイベントネーム列挙
-        /// </summary>
-        protected virtual VelvenorEventType ModelType { get; }
-
-        /// <summary>
         /// 生成するモデルの元になったデータリスト
         /// </summary>
         private List<byte> _originalDataList;
-        
-        /// <summary>
-        /// SEQIDを取得、設定する。
-        /// </summary>
-        public int SeqID { get; set; }
-
-        /// <summary>
-        /// EVENTTYPE(Enum型)を取得、設定する。
-        /// </summary>
-        public VelvenorParser.EventTypeEnum EventTypeEnum { get; private set; }
-
-        /// <summary>
-        /// MACHINENAMEを取得する。
-        /// </summary>
-        public string MatchineName { get; set; }
-        
-        /// <summary>
-        /// コンストラクタ
-        /// </summary>
-        public BaseModel() {}
         
         /// <summary>
         /// 受信したvelvenorメッセージデータを　解析する処理（下位レイヤ側）
@@ -95,16 +70,6 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             // message is built, not the record's own Time field.
             return new CaoManagedProvMessage[]
                 {new CaoManagedProvMessage(0, variables, DateTime.Now, OperationEventName, MatchineName)};
-        }
-
-        //-----------------------
-        // 引数に与えた　データリストにおいてそれが妥当でないか
-
-        protected virtual bool IsInvalidDataList(List<byte> data)
-        {
-            // An empty list is the only invalid case here; subclasses add further conditions with
-            // ||.
-            return data.Count < 1;
         }
     }
 }

@@ -8,13 +8,9 @@ namespace CaoProv.BRILANIX.Velvenor.Model
     /// Base for parsed host events; Init decides the event type, and EventTypeEnum stays Invalid
     /// unless parsing finishes without an exception.
     /// </summary>
-    public abstract class BaseModel
+    public abstract partial class BaseModel
     {
         protected abstract VelvenorEventType ModelType { get; }
-
-        protected abstract void AnalysisDataList(List<byte> targetData);
-
-        internal abstract CaoManagedProvMessage[] CreateFireOnMessageObjArray(bool rowDataCreateFlg = false);
 
         public VelvenorEventType EventTypeEnum { get; protected set; }
         public string MatchineName { get; protected set; }

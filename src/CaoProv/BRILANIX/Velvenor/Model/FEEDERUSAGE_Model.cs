@@ -76,7 +76,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// ヘッダー情報の変数イベント発生メッセージ生成
 			object messageObj = new object[] { this.SeqID, this.Time };
 			CaoManagedProvMessage message = new CaoManagedProvMessage(
-				(int)VelvenorEventVariableIdEnum.FeederUsage_SeqID, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+				(int)MessageNumber.FeederUsage, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
 			retMessageList.Add(message);
 
 			// 明細行の変数イベント発生メッセージ生成
@@ -88,7 +88,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 					object messageObj_Feeder = new object[] { this.SeqID, this.Time, 
 						row.StageNo, row.SlotNo, row.FeederID, row.FeederName, row.PickupCount, row.ErrorFeeder, row.ErrorReject, row.RejectFeeder, row.DislodgeFeeder, row.Rescancount, row.NoPickup };
 					CaoManagedProvMessage message_Feeder = new CaoManagedProvMessage(
-						(int)VelvenorEventVariableIdEnum.FeederUsage_Feeder, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+						(int)MessageNumber.FeederUsage_Row, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
 
 					retMessageList.Add(message_Feeder);
 				}

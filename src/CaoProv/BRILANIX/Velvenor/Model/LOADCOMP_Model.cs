@@ -95,7 +95,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// ヘッダー情報の変数イベント発生メッセージ生成
 			object messageObj = new object[] { this.SeqID, this.Time };
 			CaoManagedProvMessage message = new CaoManagedProvMessage(
-				(int)VelvenorEventVariableIdEnum.LoadComp_SeqID, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+				(int)MessageNumber.LoadComp, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
 
 			// Only the header message is produced; load rows are parsed but never emitted, and
 			// rowDataCreateFlg is ignored.

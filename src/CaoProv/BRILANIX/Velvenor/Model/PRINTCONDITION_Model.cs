@@ -150,7 +150,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			object messageObj = new object[] { this.SeqID, this.Time };
 			// The header message is always emitted, even when the body had no rows.
 			CaoManagedProvMessage message = new CaoManagedProvMessage(
-				(int)VelvenorEventVariableIdEnum.PrintCondition_SeqID, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+				(int)MessageNumber.PrintCondition, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
 			retMessageList.Add(message);
 
 			// 明細行の変数イベント発生メッセージ生成
@@ -160,7 +160,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                 foreach (var row in this.UsedSnapOffModel.UsedSnapOffRowList)
                 {
                     object messageObj_SnapOffPos = new object[] { this.SeqID, this.Time, row.AreaNo, row.SnapOffSpeed };
-                    CaoManagedProvMessage message_SnapOffPos = new CaoManagedProvMessage((int)VelvenorEventVariableIdEnum.PrintCondition_SnapOff, messageObj_SnapOffPos, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+                    CaoManagedProvMessage message_SnapOffPos = new CaoManagedProvMessage((int)MessageNumber.PrintCondition_SnapOffSpeed, messageObj_SnapOffPos, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
                     retMessageList.Add(message_SnapOffPos);
                 }
 
@@ -170,7 +170,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                     // Each print row carries area, speed and pressure; the direction and change
                     // position are not sent.
                     object messageObj_Feeder = new object[] { this.SeqID, this.Time, row.AreaNo, row.PrintSpeed, row.PrintPressure };
-                    CaoManagedProvMessage message_Feeder = new CaoManagedProvMessage((int)VelvenorEventVariableIdEnum.PrintCondition_Feeder, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+                    CaoManagedProvMessage message_Feeder = new CaoManagedProvMessage((int)MessageNumber.PrintCondition_PrintSpeed, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
                     retMessageList.Add(message_Feeder);
                 }
 			}
