@@ -38,6 +38,7 @@ namespace Velvenor.Tests
         [Theory]
         // a header that is too short
         [InlineData("PCBCHECKOUTII\t1\tT\tL1\tM1\t1\tP\tID\t-1\r1\t1\t1\t1\tP\tR\tF\t0\t1\tX")]
+        [InlineData("LOADCOMP\t1\tT\tL1\tM1\r1\t5\tP\tF\tR\t100")]
         [InlineData("PRODSTARTED\t1\tT\tL1\tM1\t1\t1\t0\tP")]
         [InlineData("FEEDERUSAGE\t1\tT\tL1\tM1\r1\t1\tF\tN\t1\t0\t0\t0\t0\t0\t0")]
         [InlineData("NOZZLEUSAGE\t1\tT\tL1\tM1\r1\t1\tN\tN\tS\tS\t1\t0\t0\t0\t0\t0\t0")]
@@ -69,6 +70,7 @@ namespace Velvenor.Tests
         public static TheoryData<string, Func<BaseModel, int>> ShortRows = new TheoryData<string, Func<BaseModel, int>>
         {
             { PCB2 + "1\t1\t1\t1\tP\tR\tF\t0\t1\tX\r2\t1\t1\t1\tP\tR\tF\t0\t1", m => ((PCBCHECKOUT2_Model)m).UsedComponents2.NumList },
+            { "LOADCOMP\t1\tT\tL1\tM1\t2\r1\t5\tP\tF\tR\t100\r2\t5\tP\tF\tR", m => ((LOADCOMP_Model)m).NumList },
             { "FEEDERUSAGE\t1\tT\tL1\tM1\t1\r1\t1\tF\tN\t1\t0\t0\t0\t0\t0\t0\r2\t1\tF\tN\t1\t0\t0\t0\t0\t0", m => ((FEEDERUSAGE_Model)m).FeederUsageInfoModel.NumList },
             { "NOZZLEUSAGE\t1\tT\tL1\tM1\t1\r1\t1\tN\tN\tS\tS\t1\t0\t0\t0\t0\t0\t0\r2\t1\tN\tN\tS\tS\t1\t0\t0\t0\t0\t0", m => ((NOZZLEUSAGE_Model)m).NozzleUsageInfoModel.NumList },
             { PCBP + "1\tB1\r\tB2\r1\t2\t3\t4", m => ((PCBCHECKOUTP_Model)m).UsedBoardIDModel.UsedBoardIDRowList.Count },
@@ -82,6 +84,30 @@ namespace Velvenor.Tests
             BaseModel model = Parse(text);
             Assert.NotEqual(VelvenorEventType.Invalid, model.EventTypeEnum);
             Assert.Equal(1, rows(model));
+        }
+
+        [Fact]
+        public void LoadCompHeaderEndsAtTheFirstCR()
+        {
+            LOADCOMP_Model model = (LOADCOMP_Model)Parse("LOADCOMP\t4\t20261213080000\tL1\tM1\t2\r1\t5\tP-1\tF-1\tR-1\t100");
+            Assert.Equal(VelvenorEventType.LoadComp, model.EventTypeEnum);
+            Assert.Equal(4, model.SeqID);
+            Assert.Equal("20261213080000", model.Time);
+            Assert.Equal(2, model.ModuleNo);
+            LOADCOMPRow_Model row = Assert.Single(model.LoadComponentList);
+            Assert.Equal(1, row.StageNo);
+            Assert.Equal(5, row.SlotNo);
+            Assert.Equal(100, row.Quantitiy);
+        }
+
+        [Fact]
+        public void ProdCompletedBSInfoBitIsField12()
+        {
+            PRODCOMPLETED2_Model model = (PRODCOMPLETED2_Model)Parse("PRODCOMPLETEDII\t9\t20261213091000\tL1\tM1\t1\t2\t0\tPROG1\t55\t10\t3\tAB\t1234");
+            Assert.Equal(VelvenorEventType.ProdCompleted2, model.EventTypeEnum);
+            Assert.Equal(Encoding.ASCII.GetBytes("AB"), model.BSInfoBit);
+            Assert.Equal(1234u, model.CycleTime);
+            Assert.Equal(55, model.PanelNo);
         }
     }
 }

@@ -238,9 +238,7 @@ namespace ConnOptParser
         /// <returns>成功時通信パラメータを返す。解析エラー時、ArgumentException をスローする。</returns>
         public static ParamConn GetConnectOption(string bstrSorce, ParamConn defParam = null)
         {
-            // Indexing DevID assumes the option string contains that key.
             OptionStringParser parser = new OptionStringParser(bstrSorce);
-            Console.Write(parser["DevID"].ToString());
             return GetConnectOption(parser, defParam);
         }
 

@@ -38,13 +38,10 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		/// <param name="data">分析するデータ群</param>
 		protected override void AnalysisDataList(List<byte> data)
 		{
-			// Unlike the other models, the whole message is split on TAB before separating at the
-			// CR.
 			string dataString = System.Text.Encoding.ASCII.GetString(data.ToArray());
 
-			// Because the split covers the whole message, the header check can pass on body fields
-			// when the header is short.
-			var headerStrArray = dataString.Split(VelvenorParser.TAB_CHAR);
+			// The header is the part before the first CR, as in the other models.
+			var headerStrArray = dataString.Substring(0, dataString.IndexOf(VelvenorParser.CR_CHAR)).Split(VelvenorParser.TAB_CHAR);
 
 			if (headerStrArray.Length < 6)
 			{

@@ -112,8 +112,8 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// 文字列をTabで分割する
 			string[] fields = tempString.Split(VelvenorParser.TAB_CHAR);
 
-			// At least 13 tabs are required because the BSInfoBit field is found by the 13th tab's
-			// index, not by Split.
+			// At least 13 tabs are required: BSInfoBit is found by the 12th tab's index, not by
+			// Split, and CycleTime follows it.
 			if (fields.Length < 14 || tabMatches.Count < 13)
 			{
 				// イベントデータの予期する項目数に足りない
@@ -151,8 +151,8 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// ceil(13/8) = 2 bytes.
 			int allBlockParity = Convert.ToInt32(Math.Ceiling(allBlockNum / 8.0));
 
-			// 13番目のタブ位置取得
-			int blockOffset = tabMatches[12].Index;
+			// 12番目のタブ位置取得
+			int blockOffset = tabMatches[11].Index;
 
 			// タブ位置に1足すとBSInfoBitの先頭にアクセスできる
 			string bsInfoBitContents = tempString.Substring(blockOffset + 1, allBlockParity);
