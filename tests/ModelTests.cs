@@ -13,10 +13,10 @@ namespace Velvenor.Tests
         private const string PCBP = "PCBCHECKOUTP\t1\tT\tL1\tM1\t1\tP\tID\tS\tS1\tV\tL\tD\t5\tN\tN1\tV\tL\tD\t1\t2\t3\tR\tB\tB1\tV\tL\tD\t24\t45\t0\t1\r";
         private const string PRINT = "PRINTCONDITION\t1\tT\tL1\tM1\t1\t2\t3\t4\t5\t6\t7\t8\t9\t10\t11\t12\t13\t14\r";
 
-        /// <summary>Parses the text the way the controller does: a new model of the frame's kind, then Init.</summary>
+        /// <summary>Parses the text (one byte a character) the way the controller does: a new model of the frame's kind, then Init.</summary>
         private static BaseModel Parse(string text)
         {
-            List<byte> data = new List<byte>(Encoding.ASCII.GetBytes(text));
+            List<byte> data = new List<byte>(Encoding.GetEncoding(28591).GetBytes(text));
             BaseModel model;
             switch (VelvenorParser.GetVelvenorEventType(data))
             {
@@ -103,9 +103,9 @@ namespace Velvenor.Tests
         [Fact]
         public void ProdCompletedBSInfoBitIsField12()
         {
-            PRODCOMPLETED2_Model model = (PRODCOMPLETED2_Model)Parse("PRODCOMPLETEDII\t9\t20261213091000\tL1\tM1\t1\t2\t0\tPROG1\t55\t10\t3\tAB\t1234");
+            PRODCOMPLETED2_Model model = (PRODCOMPLETED2_Model)Parse("PRODCOMPLETEDII\t9\t20261213091000\tL1\tM1\t1\t2\t0\tPROG1\t55\t10\t3\tA\u0080\t1234");
             Assert.Equal(VelvenorEventType.ProdCompleted2, model.EventTypeEnum);
-            Assert.Equal(Encoding.ASCII.GetBytes("AB"), model.BSInfoBit);
+            Assert.Equal(new byte[] { 0x41, 0x80 }, model.BSInfoBit);
             Assert.Equal(1234u, model.CycleTime);
             Assert.Equal(55, model.PanelNo);
         }

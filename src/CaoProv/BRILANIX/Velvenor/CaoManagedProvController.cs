@@ -784,11 +784,11 @@ namespace CaoProv.BRILANIX.Velvenor
                                     etxpos = etxpos + STX_POS;
                                     // The length counts STX through ETX inclusive. For example,
                                     // STX at 4 and ETX at 13 give 10. On a mismatch the frame is
-                                    // discarded and parsing stops until more data arrives.
+                                    // discarded and parsing goes on with the frames after it.
                                     if (lenTmp != etxpos - stxpos + 0x1)
                                     {
                                         evnetInfo.EventDataList.RemoveRange(0, etxpos + 0x1);
-                                        break;
+                                        continue;
                                     }
                                     #region STXからETXまでの有効電文が取得できた場合
 

@@ -34,6 +34,11 @@ namespace CaoProv.BRILANIX.Velvenor
         /// </summary>
         private static readonly Dictionary<SystemVariableInfo, object> systemVariableMap = new Dictionary<SystemVariableInfo, object>();
 
+        /// <summary>
+        /// Values written to the parameter variables, kept apart from their IDs in systemVariableMap.
+        /// </summary>
+        private static readonly Dictionary<SystemVariableInfo, object> parameterValueMap = new Dictionary<SystemVariableInfo, object>();
+
         public override object GetValue(string option)
         {
             // The base call runs first, and the option and name parsing after it must succeed
@@ -76,11 +81,11 @@ namespace CaoProv.BRILANIX.Velvenor
                 case (int)SystemVariableID.ProductionDebugSkip:
                 case (int)SystemVariableID.TraceInformation:
                 default:
-                    // A null stored value leaves the result unchanged, so the value from the base
-                    // call is returned rather than null.
-                    if (systemVariableMap[sysv] != null)
+                    // A missing or null stored value leaves the result unchanged, so the value from
+                    // the base call is returned rather than null.
+                    if (parameterValueMap.ContainsKey(sysv) && parameterValueMap[sysv] != null)
                     {
-                        value = systemVariableMap[sysv];
+                        value = parameterValueMap[sysv];
                     }
                     break;
                 }
@@ -134,9 +139,9 @@ namespace CaoProv.BRILANIX.Velvenor
                 case (int)SystemVariableID.ProductionRecordSkip:
                 case (int)SystemVariableID.ProductionDebugSkip:
                 case (int)SystemVariableID.TraceInformation:
-                    // This writes into the shared map, so the new value is visible to every
+                    // This writes into the shared value map, so the new value is visible to every
                     // variable instance that reads the same key.
-                    systemVariableMap[sysv] = value;
+                    parameterValueMap[sysv] = value;
                     break;
                 default:
                     break;

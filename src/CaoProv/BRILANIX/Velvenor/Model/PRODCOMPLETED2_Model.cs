@@ -103,8 +103,9 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		/// <param name="data">イベントデータのバイト配列</param>
 		protected override void AnalysisDataList(List<Byte> data)
 		{
-			// ひとまず文字列変換してみる。
-			string tempString = Encoding.ASCII.GetString(data.ToArray());
+			// ひとまず文字列変換してみる。Latin-1 maps each byte to one character, so BSInfoBit bytes
+			// above 127 survive the round trip.
+			string tempString = Encoding.GetEncoding(28591).GetString(data.ToArray());
 
 			// \tのパターンにマッチした箇所と文字数を取得
 			MatchCollection tabMatches = Regex.Matches(tempString, tabPattern);
@@ -158,7 +159,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			string bsInfoBitContents = tempString.Substring(blockOffset + 1, allBlockParity);
 			// BSInfoBit is cut from the raw string by length rather than taken from fields[12],
 			// because its bytes may themselves include tab characters.
-			BSInfoBit = Encoding.ASCII.GetBytes(bsInfoBitContents);
+			BSInfoBit = Encoding.GetEncoding(28591).GetBytes(bsInfoBitContents);
 
 			// 最終項目
 			this.CycleTime = Convert.ToUInt32(fields[fields.Length - 1]);
