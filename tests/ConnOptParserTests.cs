@@ -24,6 +24,13 @@ namespace Velvenor.Tests
             Assert.Equal("", written.ToString());
         }
 
+        [Fact]
+        public void AnEthOptionOverACOMDefaultIsEth()
+        {
+            Assert.Equal("Conn=ETH:127.0.0.1:30040:255.255.255.255:30040",
+                ConnOptParser.ConnOptParser.GetConnectOption("Conn=eth:127.0.0.1:30040", new ConnOptParser.ParamConnCom()).ToString());
+        }
+
         [Theory]
         [InlineData("Server=127.0.0.1,Port=5001", "Conn=ETH:127.0.0.1:5001:255.255.255.255:30040")]
         [InlineData("Conn=eth:127.0.0.1,UDP=true", "Conn=UDP:127.0.0.1:30040")]

@@ -1,5 +1,6 @@
 using ORiN2.CAO.Provider.Utility;
 using System;
+using System.Globalization;
 using System.IO.Ports;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -266,6 +267,7 @@ namespace ConnOptParser
                 ParamConnEth param;
                 if (defParam == null) { param = new ParamConnEth(); }
                 else { param = defParam.Clone() as ParamConnEth; }
+                if (param == null) { param = new ParamConnEth(); }
 
                 string strType = match.Groups["Type"].Value.ToLower();
                 switch (strType)
@@ -341,7 +343,7 @@ namespace ConnOptParser
                 ParamConnCom param;
                 if (defParam == null) { param = new ParamConnCom(); }
                 else { param = defParam.Clone() as ParamConnCom; }
-                // Unlike the Ethernet branch, a non-COM defParam falls back to a fresh
+                // As in the Ethernet branch, a non-COM defParam falls back to a fresh
                 // ParamConnCom.
                 if (param == null) { param = new ParamConnCom(); }
                 param.Type = ConnType.COM;
@@ -413,7 +415,7 @@ namespace ConnOptParser
                 if (!String.IsNullOrEmpty(strStop))
                 {
                     double val;
-                    if (!double.TryParse(strStop, out val))
+                    if (!double.TryParse(strStop, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                     { throw new AggregateException(); }
                     // The pattern accepts any decimal such as 0.5, but only 1, 1.5 and 2 are
                     // allowed here.
