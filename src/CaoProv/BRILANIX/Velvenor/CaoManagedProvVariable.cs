@@ -29,7 +29,7 @@ namespace CaoProv.BRILANIX.Velvenor
         }
 
         /// <summary>
-        /// Parameter values shared by all variables; nothing in this provider registers one, so
+        /// Parameter IDs shared by all variables; nothing in this provider registers one, so
         /// it stays empty.
         /// </summary>
         private static readonly Dictionary<SystemVariableInfo, object> systemVariableMap = new Dictionary<SystemVariableInfo, object>();
