@@ -726,7 +726,7 @@ namespace CaoProv.BRILANIX.Velvenor
                         // Only the newest valid model is kept for each machine name, and a later
                         // event replaces an earlier one. Keep-alives pass a null dictionary and
                         // are never stored.
-                        dic[model.MatchineName] = model;
+                        dic[model.MachineName] = model;
                     }
                 }
                 this.FireOnMessageEx(model);

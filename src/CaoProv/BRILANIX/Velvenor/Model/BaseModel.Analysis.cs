@@ -40,7 +40,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             if (splitValues.Length > 2)
             {
                 SeqID = Convert.ToInt32(splitValues[1]);
-                MatchineName = splitValues[2];
+                MachineName = splitValues[2];
             }
             else
             {
@@ -56,20 +56,20 @@ namespace CaoProv.BRILANIX.Velvenor.Model
         internal virtual CaoManagedProvMessage[] CreateFireOnMessageObjArray(bool rowDataCreateFlg = false)
         {
             
-            // The base message carries only SeqID and MatchineName; subclasses replace this
+            // The base message carries only SeqID and MachineName; subclasses replace this
             // payload with their own fields.
             object[] variables;
             variables = new object[]
             {
                 this.SeqID,
-                this.MatchineName
+                this.MachineName
             };
                             
 
             // Always returns a single-element array with id 0; the timestamp is the time the
             // message is built, not the record's own Time field.
             return new CaoManagedProvMessage[]
-                {new CaoManagedProvMessage(0, variables, DateTime.Now, OperationEventName, MatchineName)};
+                {new CaoManagedProvMessage(0, variables, DateTime.Now, OperationEventName, MachineName)};
         }
     }
 }

@@ -13,7 +13,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
         protected abstract VelvenorEventType ModelType { get; }
 
         public VelvenorEventType EventTypeEnum { get; protected set; }
-        public string MatchineName { get; protected set; }
+        public string MachineName { get; protected set; }
         public int SeqID { get; protected set; }
 
         public BaseModel()

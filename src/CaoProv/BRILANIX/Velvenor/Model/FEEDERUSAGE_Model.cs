@@ -51,7 +51,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			this.SeqID = System.Convert.ToInt32(headerStrArray[1]);
 			this.Time = headerStrArray[2];
 			this.LineName = headerStrArray[3];
-			this.MatchineName = headerStrArray[4];
+			this.MachineName = headerStrArray[4];
 			this.ModuleNo = System.Convert.ToByte(headerStrArray[5]);
 			
 			// Rows are parsed from the bytes after the first CR only.
@@ -76,7 +76,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// ヘッダー情報の変数イベント発生メッセージ生成
 			object messageObj = new object[] { this.SeqID, this.Time };
 			CaoManagedProvMessage message = new CaoManagedProvMessage(
-				(int)MessageNumber.FeederUsage, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+				(int)MessageNumber.FeederUsage, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
 			retMessageList.Add(message);
 
 			// 明細行の変数イベント発生メッセージ生成
@@ -88,7 +88,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 					object messageObj_Feeder = new object[] { this.SeqID, this.Time, 
 						row.StageNo, row.SlotNo, row.FeederID, row.FeederName, row.PickupCount, row.ErrorFeeder, row.ErrorReject, row.RejectFeeder, row.DislodgeFeeder, row.Rescancount, row.NoPickup };
 					CaoManagedProvMessage message_Feeder = new CaoManagedProvMessage(
-						(int)MessageNumber.FeederUsage_Row, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+						(int)MessageNumber.FeederUsage_Row, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
 
 					retMessageList.Add(message_Feeder);
 				}

@@ -32,7 +32,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
         /// <param name="data"></param>
         protected override void AnalysisDataList(List<byte> data)
         {
-            // Only SeqID at index 1 is read, so any two-field message is accepted and MatchineName
+            // Only SeqID at index 1 is read, so any two-field message is accepted and MachineName
             // stays unset.
             string velvenorMsg = Encoding.ASCII.GetString(data.ToArray());
             //Messageを文字列のAscii配列に変換、変換した後にタブ単位に区切ってString配列Analysisに突っ込む。
@@ -53,12 +53,12 @@ namespace CaoProv.BRILANIX.Velvenor.Model
         }
 
         /// <summary>
-        /// Id 0 with a bare SeqID as the payload, not an array; MatchineName is null unless it was
+        /// Id 0 with a bare SeqID as the payload, not an array; MachineName is null unless it was
         /// set elsewhere.
         /// </summary>
         internal override CaoManagedProvMessage[] CreateFireOnMessageObjArray(bool rowDataCreateFlg = false)
         {
-            CaoManagedProvMessage msgA = new CaoManagedProvMessage(0, SeqID, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MatchineName);
+            CaoManagedProvMessage msgA = new CaoManagedProvMessage(0, SeqID, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName);
             return new CaoManagedProvMessage[] { msgA };
         }
 

@@ -51,7 +51,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			this.SeqID = System.Convert.ToInt32(headerStrArray[1]);
 			this.Time = headerStrArray[2];
 			this.LineName = headerStrArray[3];
-			this.MatchineName = headerStrArray[4];
+			this.MachineName = headerStrArray[4];
 			this.ModuleNo = System.Convert.ToByte(headerStrArray[5]);
 
 
@@ -92,7 +92,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// ヘッダー情報の変数イベント発生メッセージ生成
 			object messageObj = new object[] { this.SeqID, this.Time };
 			CaoManagedProvMessage message = new CaoManagedProvMessage(
-				(int)MessageNumber.LoadComp, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+				(int)MessageNumber.LoadComp, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
 
 			// Only the header message is produced; load rows are parsed but never emitted, and
 			// rowDataCreateFlg is ignored.

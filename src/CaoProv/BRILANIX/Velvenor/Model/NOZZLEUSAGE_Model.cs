@@ -87,7 +87,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             SeqID = Convert.ToInt32(strArrheader[1]);
             Time = strArrheader[2];
             LineName = strArrheader[3];
-            MatchineName = strArrheader[4];
+            MachineName = strArrheader[4];
             ModuleNo = Convert.ToByte(strArrheader[5]);
 
 
@@ -120,7 +120,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             };
 
             // The summary message id 7 is always sent first, even when there are zero rows.
-            var msgA = new CaoManagedProvMessage(7, data, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MatchineName);
+            var msgA = new CaoManagedProvMessage(7, data, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName);
             lm.Add(msgA);
 
             // 行単位での送信の場合
@@ -157,7 +157,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                             data,
                             DateTime.Now,
                             VelvenorParser.GetVelvenorEventName(this.EventTypeEnum),
-                            MatchineName
+                            MachineName
                         );
                     lm.Add(msg);
                 }

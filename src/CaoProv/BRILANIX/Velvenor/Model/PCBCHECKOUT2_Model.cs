@@ -60,7 +60,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			this.SeqID = Convert.ToInt32(headerStrArray[1]);
 			this.Time = headerStrArray[2];
 			this.LineName = headerStrArray[3];
-			this.MatchineName = headerStrArray[4];
+			this.MachineName = headerStrArray[4];
 			this.LaneNo = Convert.ToByte(headerStrArray[5]);
 			this.ProgramName = headerStrArray[6];
 			this.PanelID = headerStrArray[7];
@@ -86,7 +86,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// ヘッダー情報の変数イベント発生メッセージ生成
 			object messageObj = new object[] { this.SeqID, this.Time };
 			CaoManagedProvMessage message = new CaoManagedProvMessage(
-				(int)MessageNumber.PcbCheckout2, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+				(int)MessageNumber.PcbCheckout2, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
 			retMessageList.Add(message);
 
 			// 明細行の変数イベント発生メッセージ生成
@@ -99,7 +99,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                     object messageObj_Pickup = new object[] { this.SeqID, this.Time, row.SequenceNo, 
 						row.ModuleNo, row.StageNo, row.SlotNo, row.PartNo, row.ReelID, row.FeederID, row.PickupStatus, row.BlockNo, row.Reference };
                     CaoManagedProvMessage message_Pickup = new CaoManagedProvMessage(
-                        (int)MessageNumber.PcbCheckout2_Row, messageObj_Pickup, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+                        (int)MessageNumber.PcbCheckout2_Row, messageObj_Pickup, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
 
 					retMessageList.Add(message_Pickup);
 				}

@@ -231,7 +231,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// 3
 			this.LineName = field[3];
 			// 4
-			this.MatchineName = field[4];
+			this.MachineName = field[4];
 			// 5はスキップ
 			// 6
 			this.ProgramName = field[6];
@@ -371,7 +371,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 														messageArgs,
 														DateTime.Now,
 														VelvenorParser.GetVelvenorEventName(this.EventTypeEnum),
-														this.MatchineName);
+														this.MachineName);
 
 			// 送信用のMessageオブジェクト群
 			return new CaoManagedProvMessage[] { message };

@@ -89,7 +89,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			this.SeqID = Convert.ToInt32(headerStrArray[1]);
 			this.Time = headerStrArray[2];
 			this.LineName = headerStrArray[3];
-			this.MatchineName = headerStrArray[4];
+			this.MachineName = headerStrArray[4];
 			this.FrontOffSetX = Convert.ToInt64(headerStrArray[5]);
 			this.FrontOffSetY = Convert.ToInt64(headerStrArray[6]);
 			this.FrontOffSetQ = Convert.ToInt64(headerStrArray[7]);
@@ -150,7 +150,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			object messageObj = new object[] { this.SeqID, this.Time };
 			// The header message is always emitted, even when the body had no rows.
 			CaoManagedProvMessage message = new CaoManagedProvMessage(
-				(int)MessageNumber.PrintCondition, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+				(int)MessageNumber.PrintCondition, messageObj, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
 			retMessageList.Add(message);
 
 			// 明細行の変数イベント発生メッセージ生成
@@ -160,7 +160,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                 foreach (var row in this.UsedSnapOffModel.UsedSnapOffRowList)
                 {
                     object messageObj_SnapOffPos = new object[] { this.SeqID, this.Time, row.AreaNo, row.SnapOffSpeed };
-                    CaoManagedProvMessage message_SnapOffPos = new CaoManagedProvMessage((int)MessageNumber.PrintCondition_SnapOffSpeed, messageObj_SnapOffPos, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+                    CaoManagedProvMessage message_SnapOffPos = new CaoManagedProvMessage((int)MessageNumber.PrintCondition_SnapOffSpeed, messageObj_SnapOffPos, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
                     retMessageList.Add(message_SnapOffPos);
                 }
 
@@ -170,7 +170,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                     // Each print row carries area, speed and pressure; the direction and change
                     // position are not sent.
                     object messageObj_Feeder = new object[] { this.SeqID, this.Time, row.AreaNo, row.PrintSpeed, row.PrintPressure };
-                    CaoManagedProvMessage message_Feeder = new CaoManagedProvMessage((int)MessageNumber.PrintCondition_PrintSpeed, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MatchineName);
+                    CaoManagedProvMessage message_Feeder = new CaoManagedProvMessage((int)MessageNumber.PrintCondition_PrintSpeed, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
                     retMessageList.Add(message_Feeder);
                 }
 			}

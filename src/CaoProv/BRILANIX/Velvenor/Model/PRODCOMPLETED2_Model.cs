@@ -130,7 +130,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// 3
 			this.LineName = fields[3];
 			// 4
-			this.MatchineName = fields[4];
+			this.MachineName = fields[4];
 			// 5
 			this.ModuleNo = Convert.ToByte(fields[5]);
 			// 6
@@ -196,7 +196,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 														messageArgs,
 														DateTime.Now,
 														VelvenorParser.GetVelvenorEventName(this.EventTypeEnum),
-														this.MatchineName);
+														this.MachineName);
 
 			// 送信用のMessageオブジェクト群
 			return new CaoManagedProvMessage[] { message };

@@ -81,11 +81,11 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             //変換した後にタブ単位に区切ってString配列Analysisに突っ込んだ情報から
             //正常なメッセージが送られた場合の処理
             SeqID = Convert.ToInt32(Analysis[1]);
-            // Fields map by tab index: 1 SeqID, 2 Time, 3 LineName, 4 MatchineName, 5 ModuleNo, 6
+            // Fields map by tab index: 1 SeqID, 2 Time, 3 LineName, 4 MachineName, 5 ModuleNo, 6
             // LaneNo, 7 ProductMode, 8 ProgramName, 9 PanelNo.
             Time = Analysis[2];
             LineName = Analysis[3];
-            MatchineName = Analysis[4];
+            MachineName = Analysis[4];
             // Convert.ToByte throws OverflowException outside 0 to 255 and FormatException on
             // text, so a bad field aborts the whole record.
             ModuleNo = Convert.ToByte(Analysis[5]);
@@ -118,7 +118,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             // Message id 4 identifies this record type to clients; changing it breaks the
             // receivers.
             return new CaoManagedProvMessage[]
-                {new CaoManagedProvMessage(4, variables, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MatchineName)};
+                {new CaoManagedProvMessage(4, variables, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName)};
         }
         
     }
