@@ -97,7 +97,7 @@ namespace Velvenor.Tests
             LOADCOMPRow_Model row = Assert.Single(model.LoadComponentList);
             Assert.Equal(1, row.StageNo);
             Assert.Equal(5, row.SlotNo);
-            Assert.Equal(100, row.Quantitiy);
+            Assert.Equal(100, row.Quantity);
         }
 
         [Fact]

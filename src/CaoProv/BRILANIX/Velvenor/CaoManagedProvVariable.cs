@@ -326,7 +326,7 @@ namespace CaoProv.BRILANIX.Velvenor
                             feederUsageModel = znd_controller.GetFeederUsageModel(extension.MachineName);
                             if (feederUsageModel != null)
                             {
-                                List<FeederUsgeInfo_Model.FeederUsageInfoRow_Model> usedComponent2ModelList =
+                                List<FeederUsageInfo_Model.FeederUsageInfoRow_Model> usedComponent2ModelList =
                                     feederUsageModel.FeederUsageInfoModel.FeederUsageInfoRowModelList;
                                 List<object> retList = new List<object>();
                                 usedComponent2ModelList.ForEach(row =>
@@ -348,7 +348,7 @@ namespace CaoProv.BRILANIX.Velvenor
                             nozzleUsageModel = znd_controller.GetNozzleUsageModel(extension.MachineName);
                             if (nozzleUsageModel != null)
                             {
-                                List<NozzleUsgeInfo_Model.NozzleUsageInfoRow_Model> nozzleInfoModelList =
+                                List<NozzleUsageInfo_Model.NozzleUsageInfoRow_Model> nozzleInfoModelList =
                                     nozzleUsageModel.NozzleUsageInfoModel.NozzleUsageInfoRowModelList;
                                 List<object> retList = new List<object>();
                                 nozzleInfoModelList.ForEach(row =>

@@ -17,7 +17,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		public byte ModuleNo { get; private set; }
 
 		/// <summary>フィーダー使用モデル</summary>
-		public FeederUsgeInfo_Model FeederUsageInfoModel { get; private set; }
+		public FeederUsageInfo_Model FeederUsageInfoModel { get; private set; }
 
 		/// <summary>Velvenorヘッダータイプ取得</summary>
 		protected override VelvenorEventType ModelType { get { return VelvenorEventType.FeederUsage; } }
@@ -55,7 +55,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			this.ModuleNo = System.Convert.ToByte(headerStrArray[5]);
 			
 			// Rows are parsed from the bytes after the first CR only.
-			FeederUsageInfoModel = new FeederUsgeInfo_Model(bodyData);
+			FeederUsageInfoModel = new FeederUsageInfo_Model(bodyData);
 			FeederUsageInfoModel.AnalysisDataList();
 		}
 
@@ -99,7 +99,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 	}
 
 	/// <summary>フィーダー使用情報　モデルです</summary>
-	public class FeederUsgeInfo_Model
+	public class FeederUsageInfo_Model
 	{
 		/// <summary>データ群</summary>
 		private List<byte> TargetDataList;
@@ -111,7 +111,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		public int NumList { get { return FeederUsageInfoRowModelList != null ? FeederUsageInfoRowModelList.Count : 0; } }
 
 		/// <summary>フィーダー使用情報のモデルを初期化する</summary>
-		public FeederUsgeInfo_Model(List<byte> dataList)
+		public FeederUsageInfo_Model(List<byte> dataList)
 		{
 			TargetDataList = dataList;
 			FeederUsageInfoRowModelList = new List<FeederUsageInfoRow_Model>();

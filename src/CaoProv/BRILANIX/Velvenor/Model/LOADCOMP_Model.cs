@@ -77,7 +77,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 					model.PartNo = body[2];
 					model.FeederID = body[3];
 					model.ReelID = body[4];
-					model.Quantitiy = System.Convert.ToInt32(body[5]);
+					model.Quantity = System.Convert.ToInt32(body[5]);
 					this.LoadComponentList.Add(model);
 				}
 			}
@@ -114,6 +114,6 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		/// <summary>マガジンＩＤ</summary>
 		public string ReelID { get; set; }
 		/// <summary>数量</summary>
-		public int Quantitiy { get; set; }
+		public int Quantity { get; set; }
 	}
 }

@@ -38,7 +38,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
         /// <summary>
         /// ノズル使用カウント情報を示すプロパティ
         /// </summary>
-        public NozzleUsgeInfo_Model NozzleUsageInfoModel { get; private set; }
+        public NozzleUsageInfo_Model NozzleUsageInfoModel { get; private set; }
 
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 
 
             //ノズル使用カウント情報解析モデルをインスタンス化
-            NozzleUsageInfoModel = new NozzleUsgeInfo_Model(dataBody);
+            NozzleUsageInfoModel = new NozzleUsageInfo_Model(dataBody);
             // Rows are parsed eagerly here, so a bad numeric field in any row fails the whole
             // record.
             NozzleUsageInfoModel.AnalysisDataList();
@@ -138,7 +138,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                         row.NozzleNo,
                         row.NozzlePitNo,
                         row.NozzleID,
-                        row.NozzleNmae,
+                        row.NozzleName,
                         row.NozzleSTID,
                         row.NozzleSTName,
                         row.PickupCount,

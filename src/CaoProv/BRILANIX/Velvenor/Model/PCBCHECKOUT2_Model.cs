@@ -21,7 +21,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		/// <summary>ＰＣＢIＤ: 背面に刻印されているＰＣＢの刻印されているＩＤをＰＣＢ認識プログラムをとおして取得したもの。</summary>
 		public string PanelID { get; set; }
 		/// <summary>クリティカル警告状態残り時間: (単位:ms、-1 :残り時間なし、>0 :残り時間あり)</summary>
-		public int CritiaclMsIRemainingTime { get; set; }
+		public int CriticalMslRemainingTime { get; set; }
 		/// <summary>ＰＣＢステータス 1:PCB良品または不良未検出 5:PCB不良判定または、３連接基板の２枚が検出された</summary>
 		public byte PanelStatus { get; set; }
 		/// <summary>実装コンポーネントの部品データ（実装部品情報）のモデルです</summary>
@@ -64,7 +64,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			this.LaneNo = Convert.ToByte(headerStrArray[5]);
 			this.ProgramName = headerStrArray[6];
 			this.PanelID = headerStrArray[7];
-			this.CritiaclMsIRemainingTime = Convert.ToInt32(headerStrArray[8]);
+			this.CriticalMslRemainingTime = Convert.ToInt32(headerStrArray[8]);
 			this.PanelStatus = Convert.ToByte(headerStrArray[9]);
 
 			// The body is parsed by its own model, which replaces any rows from an earlier parse.

@@ -143,7 +143,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		/// <summary>
 		/// スキージー情報行データのプロパティ
 		/// </summary>
-		public UsedSqueegee_PCVCHECKOUTP_Model UsedSqueegeeModel { get; private set; }
+		public UsedSqueegee_PCBCHECKOUTP_Model UsedSqueegeeModel { get; private set; }
 		/// <summary>
 		/// 使用ボードIDのプロパティ
 		/// </summary>
@@ -177,7 +177,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			// 初期化
 			this.UsedMarkGapModel = new UsedMarkGap_Model();
 			this.UsedPrintPressureModel = new UsedPrintPressure_Model();
-			this.UsedSqueegeeModel = new UsedSqueegee_PCVCHECKOUTP_Model();
+			this.UsedSqueegeeModel = new UsedSqueegee_PCBCHECKOUTP_Model();
 			this.UsedBoardIDModel = new UsedBoardID_Model();	
 		}
 
@@ -542,13 +542,13 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 	/// <summary>
 	/// PCBCHECKOUTP_Modelクラスで使用する使用スキージ情報行モデル
 	/// </summary>
-	public class UsedSqueegee_PCVCHECKOUTP_Model
+	public class UsedSqueegee_PCBCHECKOUTP_Model
 	{
 		#region プロパティ定義
 		/// <summary>
 		/// 使用スキージ行リストのプロパティ
 		/// </summary>
-		public List<UsedSqueegeeRow_PCVCHECKOUTP_Model> UsedSqueegeeRowList { get; set; }
+		public List<UsedSqueegeeRow_PCBCHECKOUTP_Model> UsedSqueegeeRowList { get; set; }
 		#endregion
 
 		#region コンストラクタ
@@ -556,9 +556,9 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		/// <summary>
 		/// パブリックコンストラクタ
 		/// </summary>
-		public UsedSqueegee_PCVCHECKOUTP_Model()
+		public UsedSqueegee_PCBCHECKOUTP_Model()
 		{
-			UsedSqueegeeRowList = new List<UsedSqueegeeRow_PCVCHECKOUTP_Model>();
+			UsedSqueegeeRowList = new List<UsedSqueegeeRow_PCBCHECKOUTP_Model>();
 		}
 		#endregion
 
@@ -578,7 +578,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			}
 
 			// リストにAdd
-			UsedSqueegeeRow_PCVCHECKOUTP_Model row = new UsedSqueegeeRow_PCVCHECKOUTP_Model()
+			UsedSqueegeeRow_PCBCHECKOUTP_Model row = new UsedSqueegeeRow_PCBCHECKOUTP_Model()
 			{
 				Location = tempArray[0],
 				SqueegeeBladeName = tempArray[1],
@@ -602,7 +602,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 	/// <summary>
 	/// 使用スキージ行の行データモデル。
 	/// </summary>
-	public class UsedSqueegeeRow_PCVCHECKOUTP_Model
+	public class UsedSqueegeeRow_PCBCHECKOUTP_Model
 	{
 		#region プロパティ定義
 

@@ -8,7 +8,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
     /// <summary>
     /// Nozzleusage解析情報プロパティクラス
     /// </summary>
-    public class NozzleUsgeInfo_Model
+    public class NozzleUsageInfo_Model
     {
         /// <summary>
         /// 変換対象のbyte型リスト
@@ -35,7 +35,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
         /// Nozzleusageの情報をList型に格納するプロパティクラスのコンストラクタ
         /// </summary>
         /// <param name="dataList"></param>
-        public NozzleUsgeInfo_Model(List<byte> dataList)
+        public NozzleUsageInfo_Model(List<byte> dataList)
         {
             TargetDataList = dataList;
 
@@ -77,7 +77,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                         NozzleNo = Convert.ToByte(spRow[0]),
                         NozzlePitNo = Convert.ToByte(spRow[1]),
                         NozzleID = spRow[2],
-                        NozzleNmae = spRow[3],
+                        NozzleName = spRow[3],
                         NozzleSTID = spRow[4],
                         NozzleSTName = spRow[5],
                         PickupCount = Convert.ToInt32(spRow[6]),
@@ -103,7 +103,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             public byte NozzleNo { get; set; }
             public byte NozzlePitNo { get; set; }
             public string NozzleID { get; set; }
-            public string NozzleNmae { get; set; }
+            public string NozzleName { get; set; }
             public string NozzleSTID { get; set; }
             public string NozzleSTName { get; set; }
             public int PickupCount { get; set; }
@@ -130,7 +130,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                     NozzleNo,
                     NozzlePitNo,
                     NozzleID,
-                    NozzleNmae,
+                    NozzleName,
                     NozzleSTID,
                     NozzleSTName,
                     PickupCount,
