@@ -33,7 +33,7 @@ namespace CaoProv.BRILANIX.Velvenor
     ///     <description>Registers this provider in the registry</description>
     /// </item>
     /// <item>
-    ///     <term>CaoManagedProvController.UnregistFunction Functions</term>
+    ///     <term>CaoManagedProvController.UnregisterFunction Functions</term>
     ///     <description>Unregisters this provider in the registry</description>
     /// </item>
     /// <item>
@@ -317,7 +317,7 @@ namespace CaoProv.BRILANIX.Velvenor
         private readonly string PARAM_TIMEOUT = "Timeout";
         private readonly string PARAM_ON_MESSAGE = "Message";
         private readonly string PARAM_ROW_MESSAGE_CREATE = "RecordData";
-        private readonly string PARAM_SYSC_MESSAGE = "SyncMessage";
+        private readonly string PARAM_SYNC_MESSAGE = "SyncMessage";
         private const int STX_POS = 0x4;
         private readonly ManualResetEvent _event = new ManualResetEvent(false);
         private readonly ManualResetEvent _connectEvent = new ManualResetEvent(false);
@@ -389,10 +389,10 @@ namespace CaoProv.BRILANIX.Velvenor
             // Messages are fired with mode 0x10000 by default. Only an explicit "false" for
             // SyncMessage switches to 0.
             this.MessageMode = 0x10000;
-            if (parser.ContainsKey(PARAM_SYSC_MESSAGE))
+            if (parser.ContainsKey(PARAM_SYNC_MESSAGE))
             {
                 bool flg = true;
-                if (bool.TryParse(parser[PARAM_SYSC_MESSAGE], out flg))
+                if (bool.TryParse(parser[PARAM_SYNC_MESSAGE], out flg))
                 {
                     if (!flg)
                     {
@@ -440,10 +440,10 @@ namespace CaoProv.BRILANIX.Velvenor
                         this.client.SendTimeout = timeout;
 
                         NetworkStream stream = client.GetStream();
-                        ReceiveEventInfo evnetInfo = new ReceiveEventInfo(stream);
+                        ReceiveEventInfo eventInfo = new ReceiveEventInfo(stream);
                         // The read loop is started before the first request is written, so the
                         // SetEv acknowledgement cannot arrive while nobody is reading.
-                        stream.BeginRead(evnetInfo.Buffer, 0, evnetInfo.Buffer.Length, this.ReceiveProc, evnetInfo);
+                        stream.BeginRead(eventInfo.Buffer, 0, eventInfo.Buffer.Length, this.ReceiveProc, eventInfo);
 
                         // Reset before every request so that a result or signal from the previous
                         // step cannot be mistaken for this step's acknowledgement.
@@ -735,10 +735,10 @@ namespace CaoProv.BRILANIX.Velvenor
 
         private void ReceiveProc(IAsyncResult ar)
         {
-            ReceiveEventInfo evnetInfo = (ReceiveEventInfo)ar.AsyncState;
+            ReceiveEventInfo eventInfo = (ReceiveEventInfo)ar.AsyncState;
             // When the stream is already unreadable, the loop ends here and _event is signalled so
             // FinalDisconnect does not block.
-            if (evnetInfo.Stream == null || evnetInfo.Stream.CanRead == false)
+            if (eventInfo.Stream == null || eventInfo.Stream.CanRead == false)
             {
                 this._event.Set();
                 return;
@@ -746,35 +746,35 @@ namespace CaoProv.BRILANIX.Velvenor
 
             try
             {
-                int bytes = evnetInfo.Stream.EndRead(ar);
+                int bytes = eventInfo.Stream.EndRead(ar);
 
                 if (bytes > 0)
                 {
-                    evnetInfo.EventDataList.AddRange(evnetInfo.Buffer.Take(bytes));
+                    eventInfo.EventDataList.AddRange(eventInfo.Buffer.Take(bytes));
                     int stxpos = 0;
                     int etxpos = 0;
                     // A frame is a 4-byte big-endian length, then STX at offset 4, a payload, and
                     // ETX. At least 5 bytes are needed before the length and the STX byte can be
                     // read.
-                    if (evnetInfo.EventDataList.Count > STX_POS)
+                    if (eventInfo.EventDataList.Count > STX_POS)
                     {
                         do
                         {
-                            int lenTmp = 0;
-                            List<byte> lenBytes = evnetInfo.EventDataList.GetRange(0, 4);
+                            int frameLength = 0;
+                            List<byte> lenBytes = eventInfo.EventDataList.GetRange(0, 4);
                             // The length prefix is big-endian, so it is reversed on little-endian
                             // hosts before BitConverter reads it.
                             if (BitConverter.IsLittleEndian)
                             {
                                 lenBytes.Reverse();
                             }
-                            lenTmp = BitConverter.ToInt32(lenBytes.ToArray(), 0);
+                            frameLength = BitConverter.ToInt32(lenBytes.ToArray(), 0);
 
-                            if (evnetInfo.EventDataList.ElementAt(STX_POS) == VelvenorParser.STX)
+                            if (eventInfo.EventDataList.ElementAt(STX_POS) == VelvenorParser.STX)
                             {
                                 stxpos = STX_POS;
 
-                                etxpos = evnetInfo.EventDataList.GetRange(stxpos, evnetInfo.EventDataList.Count - stxpos).FindIndex(item => item == VelvenorParser.ETX);
+                                etxpos = eventInfo.EventDataList.GetRange(stxpos, eventInfo.EventDataList.Count - stxpos).FindIndex(item => item == VelvenorParser.ETX);
                                 #region ETX取得成功
                                 // If no ETX has arrived yet, the partial frame stays buffered.
                                 // etxpos is -1, which ends the loop until the next read appends
@@ -785,16 +785,16 @@ namespace CaoProv.BRILANIX.Velvenor
                                     // The length counts STX through ETX inclusive. For example,
                                     // STX at 4 and ETX at 13 give 10. On a mismatch the frame is
                                     // discarded and parsing goes on with the frames after it.
-                                    if (lenTmp != etxpos - stxpos + 0x1)
+                                    if (frameLength != etxpos - stxpos + 0x1)
                                     {
-                                        evnetInfo.EventDataList.RemoveRange(0, etxpos + 0x1);
+                                        eventInfo.EventDataList.RemoveRange(0, etxpos + 0x1);
                                         continue;
                                     }
                                     #region STXからETXまでの有効電文が取得できた場合
 
                                     // The payload excludes STX and ETX. With STX at 4 and ETX at
                                     // 13 this is GetRange(5, 8).
-                                    List<byte> eventDataList = evnetInfo.EventDataList.GetRange(stxpos + 0x1, etxpos - stxpos - 0x1);
+                                    List<byte> eventDataList = eventInfo.EventDataList.GetRange(stxpos + 0x1, etxpos - stxpos - 0x1);
 
                                     VelvenorEventType eventType = VelvenorParser.GetVelvenorEventType(eventDataList);
 
@@ -828,8 +828,8 @@ namespace CaoProv.BRILANIX.Velvenor
                                                 {
                                                     //正常なキープアライブ電文受信していることであれば、応答（キープアライブACK）電文を送信
                                                     List<byte> ackList = VelvenorParser.CreateKeepAliveAckSendDataList(model.SeqID);
-                                                    evnetInfo.Stream.Write(ackList.ToArray(), 0, ackList.Count);
-                                                    evnetInfo.Stream.Flush();
+                                                    eventInfo.Stream.Write(ackList.ToArray(), 0, ackList.Count);
+                                                    eventInfo.Stream.Flush();
                                                 }
                                                 break;
                                             }
@@ -885,7 +885,7 @@ namespace CaoProv.BRILANIX.Velvenor
 
                                     // Removes only the consumed frame. Any bytes after ETX stay in
                                     // the buffer as the start of the next frame.
-                                    evnetInfo.EventDataList.RemoveRange(0, etxpos + 0x1);
+                                    eventInfo.EventDataList.RemoveRange(0, etxpos + 0x1);
 
                                     #endregion
                                 }
@@ -895,34 +895,34 @@ namespace CaoProv.BRILANIX.Velvenor
                             else
                             {
                                 //此种情况理论上不可能
-                                etxpos = evnetInfo.EventDataList.GetRange(STX_POS, evnetInfo.EventDataList.Count - STX_POS).FindIndex(item => item == VelvenorParser.ETX);
+                                etxpos = eventInfo.EventDataList.GetRange(STX_POS, eventInfo.EventDataList.Count - STX_POS).FindIndex(item => item == VelvenorParser.ETX);
                                 // Bytes at offset 4 are not STX. Everything up to and including
                                 // the next ETX is dropped to resynchronise, and if no ETX is
                                 // present the whole buffer is cleared.
                                 if (-1 < etxpos)
                                 {
-                                    evnetInfo.EventDataList.RemoveRange(0, etxpos + STX_POS + 1);
+                                    eventInfo.EventDataList.RemoveRange(0, etxpos + STX_POS + 1);
                                     continue;
                                 }
                                 else
                                 {
-                                    evnetInfo.EventDataList.RemoveRange(0, evnetInfo.EventDataList.Count);
+                                    eventInfo.EventDataList.RemoveRange(0, eventInfo.EventDataList.Count);
                                 }
                             }
 
 
-                        } while (0 <= stxpos && 0 <= etxpos && STX_POS < evnetInfo.EventDataList.Count);
+                        } while (0 <= stxpos && 0 <= etxpos && STX_POS < eventInfo.EventDataList.Count);
                     }
                     // The next read is started only after a successful read. Every other path ends
                     // the loop and signals _event instead.
-                    evnetInfo.Stream.BeginRead(evnetInfo.Buffer, 0, evnetInfo.Buffer.Length, this.ReceiveProc, evnetInfo);
+                    eventInfo.Stream.BeginRead(eventInfo.Buffer, 0, eventInfo.Buffer.Length, this.ReceiveProc, eventInfo);
                     return;
                 }
                 else
                 {
                     // A zero-byte read means the peer closed the connection, so the stream is
                     // closed and the loop ends.
-                    evnetInfo.Stream.Close();
+                    eventInfo.Stream.Close();
                 }
             }
             catch (IOException)
