@@ -221,8 +221,7 @@ namespace CaoProv.BRILANIX.Velvenor
                                 this.FeederUsageDic.Keys,
                                 this.NozzleUsageDic.Keys,
                                 this.PcbcheckoutPDic.Keys,
-                                this.PrintConditionDic.Keys,
-                                this.ProdCompleted2Dic.Keys
+                                this.PrintConditionDic.Keys
                             };
                 
                     // The SortedSet removes duplicates across dictionaries and returns the names
@@ -404,7 +403,6 @@ namespace CaoProv.BRILANIX.Velvenor
 
             try
             {
-                string Conn = parser[PARAM_CONN]; 
                 var opt = ConnOptParser.ConnOptParser.GetConnectOption(parser, null);
 
                 #region 接続オプション解析
@@ -428,11 +426,7 @@ namespace CaoProv.BRILANIX.Velvenor
 
                         // When Timeout is missing or not an integer, 3000 ms is used. The same
                         // value bounds socket sends, receives and each handshake wait.
-                        if (parser.ContainsKey(PARAM_TIMEOUT) && int.TryParse(parser[PARAM_TIMEOUT], out timeout))
-                        {
-                            timeout = timeout;
-                        }
-                        else
+                        if (!parser.ContainsKey(PARAM_TIMEOUT) || !int.TryParse(parser[PARAM_TIMEOUT], out timeout))
                         {
                             timeout = 3000;
                         }
@@ -465,7 +459,7 @@ namespace CaoProv.BRILANIX.Velvenor
                         }
                         if (!this.connectResult)
                         {
-                            throw Marshal.GetExceptionForHR(unchecked((int)0x80110001));
+                            throw Marshal.GetExceptionForHR(Errors.E_SETEVACK);
                         }
 
                         this.connectResult = false;
@@ -481,7 +475,7 @@ namespace CaoProv.BRILANIX.Velvenor
                         }
                         if (!this.connectResult)
                         {
-                            throw Marshal.GetExceptionForHR(unchecked((int)0x80110002));
+                            throw Marshal.GetExceptionForHR(Errors.E_STARTEVACK);
                         }
                         break;
 
