@@ -233,7 +233,7 @@ namespace CaoProv.BRILANIX.Velvenor
                     CaoManagedProvController controller = (CaoManagedProvController)Parent;
                     switch (variableName)
                     {
-                        case SystemVariableConst.MARKER_NAME:
+                        case SystemVariableConst.MAKER_NAME:
                             retValue = "BRILANIX";
                             break;
                         case SystemVariableConst.VERSION:
@@ -258,13 +258,13 @@ namespace CaoProv.BRILANIX.Velvenor
                     CaoManagedProvExtension extension = (CaoManagedProvExtension)Parent;
                     // An extension's parent is cast to the controller because the received data is
                     // held there, looked up by the extension's machine name.
-                    CaoManagedProvController znd_controller = (CaoManagedProvController)extension.Parent;
-                    PCBCHECKOUT2_Model pcbCheckout2materialModel = null;
+                    CaoManagedProvController parentController = (CaoManagedProvController)extension.Parent;
+                    PCBCHECKOUT2_Model pcbCheckout2Model = null;
                     LOADCOMP_Model loadCompModel = null;
                     PRODSTARTED_Model prodStartedModel = null;
                     FEEDERUSAGE_Model feederUsageModel = null;
                     NOZZLEUSAGE_Model nozzleUsageModel = null;
-                    PCBCHECKOUTP_Model pcbCheckoutPmaterialModel = null;
+                    PCBCHECKOUTP_Model pcbCheckoutPModel = null;
                     PRINTCONDITION_Model printConditionModel = null;
                     PRODCOMPLETED2_Model prodCompleted2Model = null;
                     switch (variableName)
@@ -274,11 +274,11 @@ namespace CaoProv.BRILANIX.Velvenor
                         // One element per row, built by GetPickupStatusVariable; no model or no
                         // rows yields null.
                         case SystemVariableConst.PCBCHECKOUTII_DATAS:
-                            pcbCheckout2materialModel = znd_controller.GetPcbCheckout2Model(extension.MachineName);
-                            if (pcbCheckout2materialModel != null)
+                            pcbCheckout2Model = parentController.GetPcbCheckout2Model(extension.MachineName);
+                            if (pcbCheckout2Model != null)
                             {
                                 List<UsedComponents2RowModel> usedComponent2ModelList =
-                                    pcbCheckout2materialModel.UsedComponents2.UsedComponents2RowModelList;
+                                    pcbCheckout2Model.UsedComponents2.UsedComponents2RowModelList;
                                 List<object> retList = new List<object>();
                                 usedComponent2ModelList.ForEach(row =>
                                 {
@@ -297,7 +297,7 @@ namespace CaoProv.BRILANIX.Velvenor
 
                         // Null until a LoadComp model exists for this machine.
                         case SystemVariableConst.LOADCOMP_TIME:
-                            loadCompModel = znd_controller.GetLoadCompModel(extension.MachineName);
+                            loadCompModel = parentController.GetLoadCompModel(extension.MachineName);
                             if (loadCompModel != null)
                             {
                                 retValue = loadCompModel.Time;
@@ -309,7 +309,7 @@ namespace CaoProv.BRILANIX.Velvenor
                         #region ProdStarted result
 
                         case SystemVariableConst.PRODSTARTED_TIME:
-                            prodStartedModel = znd_controller.GetProdStartedModel(extension.MachineName);
+                            prodStartedModel = parentController.GetProdStartedModel(extension.MachineName);
                             if (prodStartedModel != null)
                             {
                                 retValue = prodStartedModel.Time;
@@ -323,13 +323,13 @@ namespace CaoProv.BRILANIX.Velvenor
                         // Each row contributes GetPickupCountVariable; with no rows the result
                         // stays null, not an empty array.
                         case SystemVariableConst.FEEDERUSAGE_DATAS:
-                            feederUsageModel = znd_controller.GetFeederUsageModel(extension.MachineName);
+                            feederUsageModel = parentController.GetFeederUsageModel(extension.MachineName);
                             if (feederUsageModel != null)
                             {
-                                List<FeederUsageInfo_Model.FeederUsageInfoRow_Model> usedComponent2ModelList =
+                                List<FeederUsageInfo_Model.FeederUsageInfoRow_Model> feederInfoModelList =
                                     feederUsageModel.FeederUsageInfoModel.FeederUsageInfoRowModelList;
                                 List<object> retList = new List<object>();
-                                usedComponent2ModelList.ForEach(row =>
+                                feederInfoModelList.ForEach(row =>
                                 {
                                     retList.Add(row.GetPickupCountVariable());
                                 });
@@ -345,7 +345,7 @@ namespace CaoProv.BRILANIX.Velvenor
                         #region NozzleUsage result
 
                         case SystemVariableConst.NOZZLEUSAGE_DATAS:
-                            nozzleUsageModel = znd_controller.GetNozzleUsageModel(extension.MachineName);
+                            nozzleUsageModel = parentController.GetNozzleUsageModel(extension.MachineName);
                             if (nozzleUsageModel != null)
                             {
                                 List<NozzleUsageInfo_Model.NozzleUsageInfoRow_Model> nozzleInfoModelList =
@@ -369,50 +369,50 @@ namespace CaoProv.BRILANIX.Velvenor
                         // The PcbCheckoutP cases below each fetch the model afresh, so two reads
                         // may see different messages if a new one arrives in between.
                         case SystemVariableConst.TEMPERATURE:
-                            pcbCheckoutPmaterialModel = znd_controller.GetPcbcheckoutPModel(extension.MachineName);
-                            if (pcbCheckoutPmaterialModel != null)
+                            pcbCheckoutPModel = parentController.GetPcbcheckoutPModel(extension.MachineName);
+                            if (pcbCheckoutPModel != null)
                             {
-                                retValue = pcbCheckoutPmaterialModel.Temperature;
+                                retValue = pcbCheckoutPModel.Temperature;
                             }
                             break;
 
                         case SystemVariableConst.SCREENID:
-                            pcbCheckoutPmaterialModel = znd_controller.GetPcbcheckoutPModel(extension.MachineName);
-                            if (pcbCheckoutPmaterialModel != null)
+                            pcbCheckoutPModel = parentController.GetPcbcheckoutPModel(extension.MachineName);
+                            if (pcbCheckoutPModel != null)
                             {
-                                retValue = pcbCheckoutPmaterialModel.ScreenID;
+                                retValue = pcbCheckoutPModel.ScreenID;
                             }
                             break;
 
                         case SystemVariableConst.PANEL_OFFSET_AMOUNT_X:
-                            pcbCheckoutPmaterialModel = znd_controller.GetPcbcheckoutPModel(extension.MachineName);
-                            if (pcbCheckoutPmaterialModel != null)
+                            pcbCheckoutPModel = parentController.GetPcbcheckoutPModel(extension.MachineName);
+                            if (pcbCheckoutPModel != null)
                             {
-                                retValue = pcbCheckoutPmaterialModel.PanelOffsetAmountX;
+                                retValue = pcbCheckoutPModel.PanelOffsetAmountX;
                             }
                             break;
 
                         case SystemVariableConst.PANEL_OFFSET_AMOUNT_Y:
-                            pcbCheckoutPmaterialModel = znd_controller.GetPcbcheckoutPModel(extension.MachineName);
-                            if (pcbCheckoutPmaterialModel != null)
+                            pcbCheckoutPModel = parentController.GetPcbcheckoutPModel(extension.MachineName);
+                            if (pcbCheckoutPModel != null)
                             {
-                                retValue = pcbCheckoutPmaterialModel.PanelOffsetAmountY;
+                                retValue = pcbCheckoutPModel.PanelOffsetAmountY;
                             }
                             break;
 
                         case SystemVariableConst.PANEL_OFFSET_AMOUNT_Q:
-                            pcbCheckoutPmaterialModel = znd_controller.GetPcbcheckoutPModel(extension.MachineName);
-                            if (pcbCheckoutPmaterialModel != null)
+                            pcbCheckoutPModel = parentController.GetPcbcheckoutPModel(extension.MachineName);
+                            if (pcbCheckoutPModel != null)
                             {
-                                retValue = pcbCheckoutPmaterialModel.PanelOffsetAmountQ;
+                                retValue = pcbCheckoutPModel.PanelOffsetAmountQ;
                             }
                             break;
 
                         case SystemVariableConst.SOLDERID:
-                            pcbCheckoutPmaterialModel = znd_controller.GetPcbcheckoutPModel(extension.MachineName);
-                            if (pcbCheckoutPmaterialModel != null)
+                            pcbCheckoutPModel = parentController.GetPcbcheckoutPModel(extension.MachineName);
+                            if (pcbCheckoutPModel != null)
                             {
-                                retValue = pcbCheckoutPmaterialModel.SolderID;
+                                retValue = pcbCheckoutPModel.SolderID;
                             }
                             break;
 
@@ -423,7 +423,7 @@ namespace CaoProv.BRILANIX.Velvenor
                         // Print speed and snap-off speed come from the same PrintCondition model
                         // but from separate row lists.
                         case SystemVariableConst.PRINTSPEED_DATAS:
-                            printConditionModel = znd_controller.GetPrintConditionModel(extension.MachineName);
+                            printConditionModel = parentController.GetPrintConditionModel(extension.MachineName);
                             if (printConditionModel != null)
                             {
                                 List<UsedPrintRow_Model> usedPrintList = printConditionModel.UsedPrintModel.UsedPrintRowList;
@@ -440,7 +440,7 @@ namespace CaoProv.BRILANIX.Velvenor
                             break;
 
                         case SystemVariableConst.SNAPOFFSPEED_DATAS:
-                            printConditionModel = znd_controller.GetPrintConditionModel(extension.MachineName);
+                            printConditionModel = parentController.GetPrintConditionModel(extension.MachineName);
                             if (printConditionModel != null)
                             {
                                 List<UsedSnapOffRow_Model> usedSnapOffList = printConditionModel.UsedSnapOffModel.UsedSnapOffRowList;
@@ -463,7 +463,7 @@ namespace CaoProv.BRILANIX.Velvenor
                         // Cycle time and panel number are read from the latest ProdCompleted2
                         // model; null before any has arrived.
                         case SystemVariableConst.CYCLETIME:
-                            prodCompleted2Model = znd_controller.GetProdCompleted2Model(extension.MachineName);
+                            prodCompleted2Model = parentController.GetProdCompleted2Model(extension.MachineName);
                             if (prodCompleted2Model != null)
                             {
                                 retValue = prodCompleted2Model.CycleTime;
@@ -471,7 +471,7 @@ namespace CaoProv.BRILANIX.Velvenor
                             break;
 
                         case SystemVariableConst.PANELNO:
-                            prodCompleted2Model = znd_controller.GetProdCompleted2Model(extension.MachineName);
+                            prodCompleted2Model = parentController.GetProdCompleted2Model(extension.MachineName);
                             if (prodCompleted2Model != null)
                             {
                                 retValue = prodCompleted2Model.PanelNo;
@@ -516,7 +516,6 @@ namespace CaoProv.BRILANIX.Velvenor
             //存在しないときは、ここにくる前にスローされるため、ここに来ないはず。
             UserVariableInfo info = GetUserVariableInfo();
             // Every parent type throws below, so no user variable can be read.
-            string variableName = info.Name.ToUpper();
             bool throwFlag = false;
             object retValue = null;
 
@@ -562,7 +561,6 @@ namespace CaoProv.BRILANIX.Velvenor
         {
             // Kept for the same existence check as reads, even though every case then throws.
             SystemVariableInfo info = GetSystemVariableInfo();
-            string variableName = info.Name.ToUpper();
             bool throwFlag = false;
 
             switch (info.ParentObject)
@@ -601,7 +599,6 @@ namespace CaoProv.BRILANIX.Velvenor
         {
             // Writes to user variables are rejected the same way as system variables.
             UserVariableInfo info = GetUserVariableInfo();
-            string variableName = info.Name.ToUpper();
             bool throwFlag = false;
 
             switch (info.ParentObject)

@@ -11,7 +11,7 @@ namespace CaoProv.BRILANIX.Velvenor
         /// <summary>
         /// メーカー名です。
         /// </summary>
-        public const string MARKER_NAME = "@MAKER_NAME";
+        public const string MAKER_NAME = "@MAKER_NAME";
         /// <summary>
         /// Varsion番号です。
         /// </summary>
