@@ -58,7 +58,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
         /// </summary>
         internal override CaoManagedProvMessage[] CreateFireOnMessageObjArray(bool rowDataCreateFlg = false)
         {
-            CaoManagedProvMessage msgA = new CaoManagedProvMessage(0, SeqID, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName);
+            CaoManagedProvMessage msgA = new CaoManagedProvMessage((int)MessageNumber.KeepAlive, SeqID, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName);
             return new CaoManagedProvMessage[] { msgA };
         }
 

@@ -120,7 +120,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             };
 
             // The summary message id 7 is always sent first, even when there are zero rows.
-            var msgA = new CaoManagedProvMessage(7, data, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName);
+            var msgA = new CaoManagedProvMessage((int)MessageNumber.NozzleUsage, data, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName);
             lm.Add(msgA);
 
             // 行単位での送信の場合
@@ -153,7 +153,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                     // Row messages use id 8, one per parsed row, in body order after the summary.
                     msg = new CaoManagedProvMessage
                         (
-                            8,
+                            (int)MessageNumber.NozzleUsage_Row,
                             data,
                             DateTime.Now,
                             VelvenorParser.GetVelvenorEventName(this.EventTypeEnum),

@@ -367,7 +367,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 									};
 			// The message carries the 8 values above in this order, so a receiver that reads them
 			// by position breaks if the order changes.
-			CaoManagedProvMessage message = new CaoManagedProvMessage(9,
+			CaoManagedProvMessage message = new CaoManagedProvMessage((int)MessageNumber.PcbCheckoutP,
 														messageArgs,
 														DateTime.Now,
 														VelvenorParser.GetVelvenorEventName(this.EventTypeEnum),

@@ -192,7 +192,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 									};
 			// The 12 message arguments follow the order above, and BSInfoBit is passed as a byte
 			// array.
-			CaoManagedProvMessage message = new CaoManagedProvMessage(			10,
+			CaoManagedProvMessage message = new CaoManagedProvMessage(			(int)MessageNumber.ProdCompleted2,
 														messageArgs,
 														DateTime.Now,
 														VelvenorParser.GetVelvenorEventName(this.EventTypeEnum),

@@ -118,7 +118,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
             // Message id 4 identifies this record type to clients; changing it breaks the
             // receivers.
             return new CaoManagedProvMessage[]
-                {new CaoManagedProvMessage(4, variables, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName)};
+                {new CaoManagedProvMessage((int)MessageNumber.ProdStarted, variables, DateTime.Now, VelvenorParser.GetVelvenorEventName(this.EventTypeEnum), MachineName)};
         }
         
     }
