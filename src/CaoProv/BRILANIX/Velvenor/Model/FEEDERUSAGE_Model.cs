@@ -6,8 +6,8 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 	/// <summary>フィーダ使用VelvenorEventモデルです</summary>
 	public class FEEDERUSAGE_Model : BaseModel
 	{
-		/// <summary>使用できない不正データかどうか検索する際に使用する述語です</summary>
-		private static Predicate<byte> IsUnuseData = delegate(byte item) { return item == VelvenorParser.CR; };
+		/// <summary>CRかどうか検索する際に使用する述語です</summary>
+		private static Predicate<byte> IsCR = delegate(byte item) { return item == VelvenorParser.CR; };
 
 		/// <summary>PCB投入時刻メッセージが発生した時刻</summary>
 		public string Time { get; private set; }
@@ -39,7 +39,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		/// <param name="data">分析するデータ群</param>
 		protected override void AnalysisDataList(List<byte> data)
 		{
-			int crCharIndex = data.FindIndex(IsUnuseData);
+			int crCharIndex = data.FindIndex(IsCR);
 			List<byte> headerData = data.GetRange(0, crCharIndex);
 			List<byte> bodyData = data.GetRange(crCharIndex + 1, data.Count - crCharIndex - 1);
 

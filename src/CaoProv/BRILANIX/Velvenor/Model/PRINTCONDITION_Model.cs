@@ -7,8 +7,8 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 	/// <summary>印刷条件VelvenorEventモデルです</summary>
 	public class PRINTCONDITION_Model : BaseModel
 	{
-		/// <summary>使用できない不正データかどうか検索する際に使用する述語です</summary>
-		private static Predicate<byte> IsUnuseData = delegate(byte item) { return item == VelvenorParser.CR; };
+		/// <summary>CRかどうか検索する際に使用する述語です</summary>
+		private static Predicate<byte> IsCR = delegate(byte item) { return item == VelvenorParser.CR; };
 
 		/// <summary>PCB投入時刻メッセージが発生した時刻</summary>
 		public string Time { get; set; }
@@ -74,7 +74,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 		{
 			// IsInvalidDataList has already rejected data without a CR, so crCharIndex is never -1
 			// here and the header is everything before the first CR.
-			int crCharIndex = data.FindIndex(IsUnuseData);
+			int crCharIndex = data.FindIndex(IsCR);
 			List<byte> headerData = data.GetRange(0, crCharIndex);
 			// The body starts just after the CR; for 10 bytes with CR at index 4, this takes 5
 			// bytes from index 5.
@@ -169,9 +169,9 @@ namespace CaoProv.BRILANIX.Velvenor.Model
                 {
                     // Each print row carries area, speed and pressure; the direction and change
                     // position are not sent.
-                    object messageObj_Feeder = new object[] { this.SeqID, this.Time, row.AreaNo, row.PrintSpeed, row.PrintPressure };
-                    CaoManagedProvMessage message_Feeder = new CaoManagedProvMessage((int)MessageNumber.PrintCondition_PrintSpeed, messageObj_Feeder, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
-                    retMessageList.Add(message_Feeder);
+                    object messageObj_Print = new object[] { this.SeqID, this.Time, row.AreaNo, row.PrintSpeed, row.PrintPressure };
+                    CaoManagedProvMessage message_Print = new CaoManagedProvMessage((int)MessageNumber.PrintCondition_PrintSpeed, messageObj_Print, DateTime.Now, VelvenorParser.GetVelvenorEventName(EventTypeEnum), MachineName);
+                    retMessageList.Add(message_Print);
                 }
 			}
 
@@ -203,13 +203,13 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 				return;
 			}
 
-			UsedSnapOffRow_Model hasRetSnapOffPosRowDataModel = new UsedSnapOffRow_Model
+			UsedSnapOffRow_Model row = new UsedSnapOffRow_Model
 			{
 				AreaNo = Convert.ToByte(tempList[0]),
 				SnapOffSpeedChgPos = Convert.ToInt64(tempList[1]),
 				SnapOffSpeed = Convert.ToUInt16(tempList[2])
 			};
-			this.UsedSnapOffRowList.Add(hasRetSnapOffPosRowDataModel);
+			this.UsedSnapOffRowList.Add(row);
 		}
 	}
 
@@ -255,7 +255,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			{
 				return;
 			}
-			UsedPrintRow_Model hasRetPrintModel = new UsedPrintRow_Model
+			UsedPrintRow_Model row = new UsedPrintRow_Model
 			{
 				AreaNo = Convert.ToByte(tempArray[0]),
 				PrintDirection = Convert.ToByte(tempArray[1]),
@@ -264,7 +264,7 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 				PrintPressure = Convert.ToUInt16(tempArray[4])
 			};
 
-			this.UsedPrintRowList.Add(hasRetPrintModel);
+			this.UsedPrintRowList.Add(row);
 		}
 	}
 
@@ -315,13 +315,13 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			{
 				return;
 			}
-			UsedSqueegeeRow_Model hasRetSqueegeeModel = new UsedSqueegeeRow_Model
+			UsedSqueegeeRow_Model row = new UsedSqueegeeRow_Model
 			{
 				Location = Convert.ToByte(tempArray[0]),
 				SqueegeePrintingAngle = Convert.ToInt64(tempArray[1])
 			};
 
-			this.UsedSqueegeeRowList.Add(hasRetSqueegeeModel);
+			this.UsedSqueegeeRowList.Add(row);
 		}
 	}
 	

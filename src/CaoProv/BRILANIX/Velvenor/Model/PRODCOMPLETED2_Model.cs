@@ -150,13 +150,13 @@ namespace CaoProv.BRILANIX.Velvenor.Model
 			int allBlockNum = BlockCount + BlockSkipCount;
 			// There is one byte per 8 blocks, rounded up; for 10 blocks plus 3 skipped, this gives
 			// ceil(13/8) = 2 bytes.
-			int allBlockParity = Convert.ToInt32(Math.Ceiling(allBlockNum / 8.0));
+			int bsInfoBitLength = Convert.ToInt32(Math.Ceiling(allBlockNum / 8.0));
 
 			// 12番目のタブ位置取得
 			int blockOffset = tabMatches[11].Index;
 
 			// タブ位置に1足すとBSInfoBitの先頭にアクセスできる
-			string bsInfoBitContents = tempString.Substring(blockOffset + 1, allBlockParity);
+			string bsInfoBitContents = tempString.Substring(blockOffset + 1, bsInfoBitLength);
 			// BSInfoBit is cut from the raw string by length rather than taken from fields[12],
 			// because its bytes may themselves include tab characters.
 			BSInfoBit = Encoding.GetEncoding(28591).GetBytes(bsInfoBitContents);
