@@ -51,9 +51,9 @@ namespace CaoProv.BRILANIX.Velvenor
 
         #endregion
 
-        public static CaoProv.BRILANIX.Velvenor.Model.VelvenorEventType GetVelvenorEventType(List<byte> dataList)
+        public static VelvenorEventType GetVelvenorEventType(List<byte> dataList)
         {
-            Model.VelvenorEventType ret = Model.VelvenorEventType.Invalid;
+            VelvenorEventType ret = VelvenorEventType.Invalid;
 
             if (dataList == null || dataList.Count == 0 || !dataList.Contains(VelvenorParser.TAB))
            { return ret; }
@@ -102,9 +102,7 @@ namespace CaoProv.BRILANIX.Velvenor
         public static string GetVelvenorEventName(VelvenorEventType eventTypeEnum)
         {
             string ret = null;
-            VelvenorEventType id = eventTypeEnum;
-
-            switch (id)
+            switch (eventTypeEnum)
             {
                 case VelvenorEventType.KeepAlive:       ret = VelvenorParser.KEEPALIVE; break;
 
