@@ -33,7 +33,7 @@ namespace ConnOptParser
 
         private static readonly string STR_REGEX_ETH =
             String.Format(
-                          @"^(?<Type>eth|tcp|udp):(?<DstAddr>{0})(:(?<DstPort>{1})(:(?<SrcAddr>{0})(:(?<SrdPort>{1}))?)?)?$",
+                          @"^(?<Type>eth|tcp|udp):(?<DstAddr>{0})(:(?<DstPort>{1})(:(?<SrcAddr>{0})(:(?<SrcPort>{1}))?)?)?$",
                           STR_REGEX_IP,
                           STR_REGEX_NUM);
 
@@ -91,7 +91,7 @@ namespace ConnOptParser
         private static readonly uint PARAM_COM_PARITY = 0x04;
         private static readonly uint PARAM_COM_DATABIT = 0x08;
         private static readonly uint PARAM_COM_STOPBIT = 0x10;
-        private static readonly uint PARAM_COM_FLAW = 0x20;
+        private static readonly uint PARAM_COM_FLOW = 0x20;
 
         private static readonly uint PARAM_ETH_MASK = 0xFF00;
         private static readonly uint PARAM_ETH_DESTIP = 0x0100;
@@ -320,11 +320,11 @@ namespace ConnOptParser
                     flag |= PARAM_ETH_SRCIP;
                 }
 
-                string strSrdPort = match.Groups["SrdPort"].Value;
-                if (!String.IsNullOrEmpty(strSrdPort))
+                string strSrcPort = match.Groups["SrcPort"].Value;
+                if (!String.IsNullOrEmpty(strSrcPort))
                 {
                     int port;
-                    if (!int.TryParse(strSrdPort, out port))
+                    if (!int.TryParse(strSrcPort, out port))
                     { throw new AggregateException(); }
                     param.SrcPort = port;
                     flag |= PARAM_ETH_SRCPORT;
@@ -438,7 +438,7 @@ namespace ConnOptParser
                     // The pattern limits Flow to 0-3, which covers the values defined by
                     // Handshake.
                     param.Flow = (Handshake)(val);
-                    flag |= PARAM_COM_FLAW;
+                    flag |= PARAM_COM_FLOW;
                 }
 
                 return param;
